@@ -35,7 +35,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering.PostProcessing;
 using RoR2.EntitlementManagement;
 using RoR2.ExpansionManagement;
-using static MithrixSlop.MithrixPlugin;
+using static MithrixSlop.MithrixSlop;
 
 namespace MithrixSlop
 {

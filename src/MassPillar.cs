@@ -37,7 +37,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering.PostProcessing;
 using RoR2.EntitlementManagement;
 using RoR2.ExpansionManagement;
-using static MithrixSlop.MithrixPlugin;
+using static MithrixSlop.MithrixSlop;
 using KinematicCharacterController;
 using HG;
 

@@ -34,7 +34,7 @@ using UnityEngine.Events;
 using UnityEngine.Rendering.PostProcessing;
 using RoR2.EntitlementManagement;
 using RoR2.ExpansionManagement;
-using static MithrixSlop.MithrixPlugin;
+using static MithrixSlop.MithrixSlop;
 using LanguageAPI = R2API.LanguageAPI;
 using KinematicCharacterController;
 
