@@ -453,6 +453,7 @@ namespace MithrixSlop
 
         private void Awake()
         {
+            Log.Init(Logger);
             // Configs must be bound before the UseWithoutAI check and the validation call, since
             // both read config values.
             BindConfigs();

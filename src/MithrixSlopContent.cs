@@ -17,6 +17,12 @@ namespace MithrixSlop
         
         private void LoadAssets()
         {
+            // The overflow volume: a networked prefab holding a global volume with its own profile.
+            ppp = ScriptableObject.CreateInstance<PostProcessProfile>();
+            ppEffect = PrefabAPI.InstantiateClone(new GameObject("ppEffect"), "ppEffect");
+            PostProcessVolume volume = ppEffect.AddComponent<PostProcessVolume>();
+            volume.isGlobal = true;
+            volume.profile = ppp;
             // This effect loads synchronously and is registered before Awake continues.
             ContentAddition.AddEffect(Addressables.LoadAssetAsync<GameObject>(RoR2_DLC1_ParentEgg.ParentEggImpact_prefab)
                 .WaitForCompletion());
