@@ -114,6 +114,8 @@ namespace MithrixSlop
                     lockObject = Instantiate(purchaseLockBlue, TeleporterInteraction.instance.gameObject.transform);
                     NetworkServer.Spawn(lockObject);
                 }
+                // This branch runs again for every pillar while idle; the source is subscribed once.
+                ObjectivePanelController.collectObjectiveSources -= OnCollectObjectiveSources;
                 ObjectivePanelController.collectObjectiveSources += OnCollectObjectiveSources;
                 if (TeleporterInteraction.instance.activationState == TeleporterInteraction.ActivationState.Charging)
                 {
