@@ -42,8 +42,9 @@ public static class Play
             Console.SetOut(stdout);
             Directory.SetCurrentDirectory(cwd);
             context.Unload();
+            Config = File.Exists(cfg) ? File.ReadAllText(cfg) : null;
+            Directory.Delete(dir, true);
         }
-        Config = File.Exists(cfg) ? File.ReadAllText(cfg) : null;
         return output.ToString();
     }
 
