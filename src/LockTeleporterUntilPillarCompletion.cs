@@ -121,17 +121,15 @@ namespace MithrixSlop
                 {
                     MeshRenderer radiusRen = teleHoldout.radiusIndicator.gameObject.GetComponent<MeshRenderer>();
                     // The recoloured material is static and is built once from the first renderer
-                    // seen. On later locks prevTeleMat is not refreshed, so it keeps the material
-                    // captured on that first lock.
+                    // seen. Each lock saves this renderer's own material, so unlocking restores it.
+                    prevTeleMat = radiusRen.material;
                     if (!teleMat)
                     {
-                        prevTeleMat = radiusRen.material;
                         teleMat = Instantiate(prevTeleMat);
                         teleMat.SetTexture(RemapTex, Addressables.LoadAssetAsync<Texture2D>(RoR2_Base_Common_ColorRamps.texRampLunarWispFire_png).WaitForCompletion());
                     }
                     radiusRen.material = teleMat;
-                    // Freezes the charge value as it stands now. A charge of exactly 0 is stored
-                    // but never enforced, because Update only pins values above 0.
+                    // Freezes the charge value as it stands now, 0 included.
                     stuckChargePercent = teleHoldout.charge;
                     prevChargeColor = TeleporterInteraction.instance.teleporterChargeIndicatorController.spriteChargingColor;
                     TeleporterInteraction.instance.teleporterChargeIndicatorController.spriteChargingColor = new Color32(172, 244, 252, 255);
@@ -147,7 +145,7 @@ namespace MithrixSlop
         {
             // Pins the charge every frame so the holdout zone cannot progress while pillars
             // remain. -1 means unlocked.
-            if (stuckChargePercent > 0)
+            if (stuckChargePercent >= 0)
             {
                 teleHoldout.charge = stuckChargePercent;
             }

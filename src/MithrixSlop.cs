@@ -250,6 +250,8 @@ namespace MithrixSlop
 
                         return true;
                     }
+
+                    return false;
                 }
 
                 return orig(self, spawncard, elitedef, spawntarget, spawndistance, preventoverhead, valuemultiplier,

@@ -128,6 +128,9 @@ public class JobTests
         Assert.Equal(Charge(parts[1]), Charge(parts[2]));
         Assert.Contains("ring matTeleporterRangeIndicator, charge colour RGBA(1.000, 1.000, 1.000, 1.000)", parts[3]);
         Assert.True(Charge(parts[3]) > Charge(parts[2]));
+        Assert.Contains("Charging, locked, lock on, charge 0.0%", Play.Run("tick 10 status", body: nameof(Play.LockAsChargingStarts)));
+        var later = Play.Run("load stage activate tick 5 karma 60 tick 40 stage activate tick 5 karma 61 tick 40 status");
+        Assert.Contains("ring matTeleporterRangeIndicator, charge colour RGBA(1.000, 1.000, 1.000, 1.000)", later);
     }
 
     [Fact]

@@ -64,6 +64,16 @@ public static class Play
         Host.Main(new[] { "karma", "60" });
     }
 
+    /// <summary>Charging starts with nobody in the zone yet, so pillars lock it at a charge of 0; then the words.</summary>
+    public static void LockAsChargingStarts(string[] words)
+    {
+        Host.Main("load stage activate".Split(' '));
+        TeleporterInteraction.instance.holdoutZoneController.enabled = false;
+        Host.Main("karma 60 tick 2".Split(' '));
+        TeleporterInteraction.instance.holdoutZoneController.enabled = true;
+        Host.Main(words);
+    }
+
     private class Fresh : AssemblyLoadContext
     {
         public Fresh() : base(isCollectible: true) { }
