@@ -77,7 +77,7 @@ namespace MithrixSlop
 				falloffModel = BlastAttack.FalloffModel.Linear
 			};
 			// With no such body, attacker is null and the blast has no owner.
-			impactBlastAttack.attacker = braindeadmithrix5000unitsunderthemap?.gameObject;
+			impactBlastAttack.attacker = hiddenBrotherBody?.gameObject;
 			impactBlastAttack.bonusForce = Vector3.zero;
 			impactBlastAttack.damageColorIndex = DamageColorIndex.Default;
 			impactBlastAttack.position = transform.position;
@@ -87,8 +87,8 @@ namespace MithrixSlop
 			impactBlastAttack.radius = 40f;
 			impactBlastAttack.Fire();
 
-			GameObject massPilar = Instantiate(massPilarModified, transform.position, Quaternion.identity);
-			NetworkServer.Spawn(massPilar);
+			GameObject massPillar = Instantiate(massPillarModified, transform.position, Quaternion.identity);
+			NetworkServer.Spawn(massPillar);
 
 			// Only players with a live body are candidates for the fissure target. If there are
 			// none, the pillar still spawns but no fissure fires.
@@ -100,9 +100,9 @@ namespace MithrixSlop
 			if (playerMasterControllers.Count == 0) return;
 			// The fissure pattern starts at the drop point instead of the owner's position and
 			// aims at a randomly chosen player. Random.Range with an int maximum excludes Count.
-			BrotherUltUtils.EvaluatePattern(pizzaFissure, new BrotherUltUtils.BrotherUltContext
+			BrotherUltUtils.EvaluatePattern(fissurePattern, new BrotherUltUtils.BrotherUltContext
 			{
-				owner = braindeadmithrix5000unitsunderthemap?.gameObject,
+				owner = hiddenBrotherBody?.gameObject,
 				target = playerMasterControllers[UnityEngine.Random.Range(0, playerMasterControllers.Count)].body.gameObject,
 				originOverride = transform.position,
 				useOriginOverride = true

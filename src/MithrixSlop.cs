@@ -42,18 +42,18 @@ namespace MithrixSlop
         private static ConfigEntry<bool> useWithoutAI;
 
         public static GameObject massProjectilePrefab;
-        public static GameObject massPilarModified;
+        public static GameObject massPillarModified;
         public static GameObject purchaseLockBlue;
         public static GameObject ppEffect;
         public static PostProcessProfile ppp;
-        public static CharacterBody braindeadmithrix5000unitsunderthemap;
-        public static BrotherUltPattern pizzaFissure;
-        private CharacterSpawnCard golemSpawnCard;
+        public static CharacterBody hiddenBrotherBody;
+        public static BrotherUltPattern fissurePattern;
+        private CharacterSpawnCard beetleGuardSpawnCard;
 
-        private CharacterSpawnCard wispSpawnCard;
+        private CharacterSpawnCard parentSpawnCard;
 
         public static GameObject impactEffectPrefab;
-        private List<BrotherUltPattern> pizzaPatterns = new();
+        private List<BrotherUltPattern> ultPatterns = new();
 
         
 
@@ -80,7 +80,7 @@ namespace MithrixSlop
 
             // A director spawn can become a moon elite and can bring an extra empowered enemy.
             On.RoR2.CombatDirector.Spawn_SpawnCard_EliteDef_Transform_MonsterSpawnDistance_bool_float_PlacementMode_bool +=
-                CombatDirectorOnSpawnPerfected;
+                CombatDirectorOnSpawn;
 
             // Runs on every stage start, and the body is created again only when the previous one
             // no longer exists.
@@ -97,7 +97,7 @@ namespace MithrixSlop
             {
                 // Unity's null check also treats a destroyed body as missing, so a replacement is
                 // spawned after a scene change destroys it.
-                if (!braindeadmithrix5000unitsunderthemap)
+                if (!hiddenBrotherBody)
                 {
                     var newbody = Instantiate(BodyCatalog.FindBodyPrefab("BrotherBody"));
                     // Removing the kinematic motor and disabling CharacterMotor keeps movement
@@ -106,7 +106,7 @@ namespace MithrixSlop
                     newbody.transform.position = new Vector3(newbody.transform.position.x,
                         newbody.transform.position.y - 500000f, newbody.transform.position.z);
                     newbody.GetComponent<CharacterMotor>().enabled = false;
-                    braindeadmithrix5000unitsunderthemap = newbody.GetComponent<CharacterBody>();
+                    hiddenBrotherBody = newbody.GetComponent<CharacterBody>();
                     NetworkServer.Spawn(newbody);
                 }
             }
@@ -124,10 +124,10 @@ namespace MithrixSlop
                 {
                     // This needs at least one loaded pattern and a spawned hidden body.
                     // Random.Range with ints excludes Count, so any loaded pattern can be picked.
-                    EvaluatePattern(pizzaPatterns[UnityEngine.Random.Range(0, pizzaPatterns.Count)],
+                    EvaluatePattern(ultPatterns[Random.Range(0, ultPatterns.Count)],
                         new BrotherUltContext()
                         {
-                            owner = braindeadmithrix5000unitsunderthemap.gameObject,
+                            owner = hiddenBrotherBody.gameObject,
                             target = damageReport.attacker,
                             originOverride = damageReport.victimBody.footPosition,
                             useOriginOverride = true
@@ -208,7 +208,7 @@ namespace MithrixSlop
                     0f, Util.CheckRoll(body.crit, body.master));
         }
 
-        private bool CombatDirectorOnSpawnPerfected(
+        private bool CombatDirectorOnSpawn(
             On.RoR2.CombatDirector.orig_Spawn_SpawnCard_EliteDef_Transform_MonsterSpawnDistance_bool_float_PlacementMode_bool orig,
             CombatDirector self, SpawnCard spawncard, EliteDef elitedef, Transform spawntarget,
             DirectorCore.MonsterSpawnDistance spawndistance, bool preventoverhead, float valuemultiplier,
@@ -228,10 +228,10 @@ namespace MithrixSlop
 
                     // orig is true when the director placed the spawn. The extra enemy is only
                     // rolled after a successful spawn.
-                    bool isprotoball = orig(self, spawncard, elitedef, spawntarget, spawndistance, preventoverhead,
+                    bool spawned = orig(self, spawncard, elitedef, spawntarget, spawndistance, preventoverhead,
                         valuemultiplier,
                         placementmode, singlescaledboss);
-                    if (isprotoball)
+                    if (spawned)
                     {
                         // Extra enemy chance is overflow × 3 percent. The point is picked within
                         // ±50 horizontally (-50..49) and ±25 vertically (-25..24) of the spawn
@@ -275,18 +275,18 @@ namespace MithrixSlop
             // Karma at or below the cap leaves any existing "Addition" text untouched.
             if (karma > KarmaManager.maxKarma)
             {
-                var lmao = self.gameObject.transform.Find("Holder")?.Find("Addition")?.gameObject;
-                if (!lmao) //needed cause this sometimes complains if it doesnt exist
+                var addition = self.gameObject.transform.Find("Holder")?.Find("Addition")?.gameObject;
+                if (!addition) //needed cause this sometimes complains if it doesnt exist
                 {
                     // The text object is created under "Holder" on first overflow and reused
                     // afterwards.
-                    lmao = new GameObject("Addition", typeof(RoR2.UI.HGTextMeshProUGUI));
-                    lmao.transform.SetParent(self.gameObject.transform.Find("Holder"), false);
+                    addition = new GameObject("Addition", typeof(RoR2.UI.HGTextMeshProUGUI));
+                    addition.transform.SetParent(self.gameObject.transform.Find("Holder"), false);
                 }
 
-                var rof = lmao.GetComponent<RectTransform>();
-                rof.localPosition = new Vector3(108, -19.5f);
-                var text = lmao.GetComponent<RoR2.UI.HGTextMeshProUGUI>();
+                var rectTransform = addition.GetComponent<RectTransform>();
+                rectTransform.localPosition = new Vector3(108, -19.5f);
+                var text = addition.GetComponent<RoR2.UI.HGTextMeshProUGUI>();
                 // For example, karma = maxKarma + 7 shows "+7".
                 text.text = "+" + (karma - KarmaManager.maxKarma);
                 text.fontSize = 10;
@@ -324,12 +324,12 @@ namespace MithrixSlop
         /// </summary>
         public void SpawnChimera(Vector3 position)
         {
-            SpawnCard chosenEnemy = golemSpawnCard;
+            SpawnCard chosenEnemy = beetleGuardSpawnCard;
             // RangeFloat(0,100) < 50 splits evenly between the two cards. Both cards load
             // asynchronously and must be loaded before this runs.
             if (Run.instance.spawnRng.RangeFloat(0, 100) < 50)
             {
-                chosenEnemy = wispSpawnCard;
+                chosenEnemy = parentSpawnCard;
             }
 
             DirectorSpawnRequest directorSpawnRequest =
@@ -360,30 +360,30 @@ namespace MithrixSlop
                     summon.inventory.SetEquipment(equipmentState, 0U);
                 }
 
-                var component = summon.GetBodyObject()?.GetComponent<DeathRewards>();
-                if (!component)
+                var deathRewards = summon.GetBodyObject()?.GetComponent<DeathRewards>();
+                if (!deathRewards)
                     return;
                 // Rewards use a fixed base of 6 and never fall below 1. With coefficient 2.5 this
                 // gives exp 15 and gold 30, truncated by the casts.
-                float num2 = 6;
-                component.spawnValue = (int)Mathf.Max(1f, num2);
-                component.expReward =
-                    (uint)Mathf.Max(1f, num2 * Run.instance.compensatedDifficultyCoefficient);
-                component.goldReward =
-                    (uint)Mathf.Max(1f, num2 * 2f * Run.instance.compensatedDifficultyCoefficient);
+                float baseValue = 6;
+                deathRewards.spawnValue = (int)Mathf.Max(1f, baseValue);
+                deathRewards.expReward =
+                    (uint)Mathf.Max(1f, baseValue * Run.instance.compensatedDifficultyCoefficient);
+                deathRewards.goldReward =
+                    (uint)Mathf.Max(1f, baseValue * 2f * Run.instance.compensatedDifficultyCoefficient);
             };
             DirectorCore.instance.TrySpawnObject(directorSpawnRequest);
-            EffectData effectData2 = new EffectData();
-            effectData2.origin = position;
-            EffectManager.SpawnEffect(impactEffectPrefab, effectData2, true);
+            EffectData effectData = new EffectData();
+            effectData.origin = position;
+            EffectManager.SpawnEffect(impactEffectPrefab, effectData, true);
 
             // Damage grows with monster level, so level 10 gives 35 + 70 = 105. It falls off
             // linearly over the 40 radius.
-            uint num = 35 + 7 * (uint)TeamManager.instance.GetTeamLevel(TeamIndex.Monster);
+            uint impactDamage = 35 + 7 * TeamManager.instance.GetTeamLevel(TeamIndex.Monster);
             BlastAttack blastAttack = new BlastAttack()
             {
                 inflictor = this.gameObject,
-                baseDamage = num,
+                baseDamage = impactDamage,
                 baseForce = 400f,
                 attackerFiltering = AttackerFiltering.Default,
                 crit = false,
@@ -403,54 +403,54 @@ namespace MithrixSlop
         }
 
 
-        private void FinishedLoad(AsyncOperationHandle<CharacterSpawnCard> handle)
+        private void FinishedLoadBeetleGuard(AsyncOperationHandle<CharacterSpawnCard> handle)
         {
-            this.golemSpawnCard = handle.Result;
+            this.beetleGuardSpawnCard = handle.Result;
         }
 
-        private void FinishedLoad3(AsyncOperationHandle<CharacterSpawnCard> handle)
+        private void FinishedLoadParent(AsyncOperationHandle<CharacterSpawnCard> handle)
         {
-            this.wispSpawnCard = handle.Result;
+            this.parentSpawnCard = handle.Result;
         }
 
         /// <summary>
         /// Fissure also goes into the random pool. Patterns are added in completion order, so list
         /// positions are not fixed.
         /// </summary>
-        private void FinishedLoad7(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadFissure(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
-            pizzaFissure = handle.Result;
+            ultPatterns.Add(handle.Result);
+            fissurePattern = handle.Result;
         }
 
-        private void FinishedLoad2(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadPillarBounce(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
-        private void FinishedLoad8(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadProtoBall(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
-        private void FinishedLoad9(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadLifesteal(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
-        private void FinishedLoad11(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadBarrel(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
-        private void FinishedLoad12(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadShockwave(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
-        private void FinishedLoad13(AsyncOperationHandle<BrotherUltPattern> handle)
+        private void FinishedLoadLaser(AsyncOperationHandle<BrotherUltPattern> handle)
         {
-            pizzaPatterns.Add(handle.Result);
+            ultPatterns.Add(handle.Result);
         }
 
         private void Awake()

@@ -52,8 +52,8 @@ namespace MithrixSlop
             Addressables.LoadAssetAsync<GameObject>(RoR2_Base_BrotherHaunt.MassPillarTelegraph_prefab).Completed +=
                 (handle =>
                 {
-                    massPilarModified = PrefabAPI.InstantiateClone(handle.Result, "MassPillarLockTele");
-                    massPilarModified.AddComponent<PillarLockCommunicator>();
+                    massPillarModified = PrefabAPI.InstantiateClone(handle.Result, "MassPillarLockTele");
+                    massPillarModified.AddComponent<PillarLockCommunicator>();
                 });
             Addressables.LoadAssetAsync<GameObject>(RoR2_Base_ShrineGoldshoresAccess.KeyDispenser_prefab).Completed += handle =>
             {
@@ -89,31 +89,31 @@ namespace MithrixSlop
             // empty until their load finishes.
             Addressables
                 .LoadAssetAsync<CharacterSpawnCard>(RoR2_Base_BeetleGuardAlly.cscBeetleGuardAlly_asset)
-                .Completed += FinishedLoad;
+                .Completed += FinishedLoadBeetleGuard;
             Addressables
                 .LoadAssetAsync<CharacterSpawnCard>(RoR2_Base_ParentMinor.cscParentMinor_asset)
-                .Completed += FinishedLoad3;
+                .Completed += FinishedLoadParent;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherBoss.FissurePattern_asset)
-                .Completed += FinishedLoad7;
+                .Completed += FinishedLoadFissure;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.PillarBounceV2Pattern_asset)
-                .Completed += FinishedLoad2;
+                .Completed += FinishedLoadPillarBounce;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.ProtoBallPattern_asset)
-                .Completed += FinishedLoad8;
+                .Completed += FinishedLoadProtoBall;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.LifestealPattern_asset)
-                .Completed += FinishedLoad9;
+                .Completed += FinishedLoadLifesteal;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.BarrelPattern_asset)
-                .Completed += FinishedLoad11;
+                .Completed += FinishedLoadBarrel;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.ShockwavePattern_asset)
-                .Completed += FinishedLoad12;
+                .Completed += FinishedLoadShockwave;
             Addressables
                 .LoadAssetAsync<BrotherUltPattern>(RoR2_Base_BrotherSharedUlt.LaserPattern_asset)
-                .Completed += FinishedLoad13;
+                .Completed += FinishedLoadLaser;
         }
     }
 }
