@@ -47,7 +47,7 @@ namespace MithrixSlop
             {
                 // Returns true from IsDirty so the text is rebuilt every frame and flips to the
                 // completed wording as soon as the list empties.
-                if (LockTeleporterUntilPillarCompletion.instance.pillars.Count == 0)
+                if (instance.pillars.Count == 0)
                 {
                     return "Completed the <style=cIsLunar>Pillar(s)</style>!";
                 }
@@ -177,8 +177,8 @@ namespace MithrixSlop
             var objectiveSourceDescriptor = new ObjectivePanelController.ObjectiveSourceDescriptor
             {
                 master = master,
-                objectiveType = typeof(LockTeleporterUntilPillarCompletion.PrimalBirthrightObjectiveTracker),
-                source = LockTeleporterUntilPillarCompletion.instance
+                objectiveType = typeof(PrimalBirthrightObjectiveTracker),
+                source = instance
             };
             objectiveSourcesList.Add(objectiveSourceDescriptor);
         }
