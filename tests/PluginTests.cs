@@ -2,7 +2,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-public class JobTests
+public class PluginTests
 {
     private static string[] Parts(string output, string word) => output.Split($"> {word}\n");
 
